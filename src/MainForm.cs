@@ -5,7 +5,6 @@ using System.Net;
 using System.ServiceProcess;
 
 using Intuit.Spc.Esd.WinClient.Api.Configuration;
-using Intuit.Spc.Esd.Client.BusinessLogic.Logging;
 
 namespace Intuit.Spc.Esd.WinClient.Application.ConfigUX
 {
@@ -17,8 +16,8 @@ namespace Intuit.Spc.Esd.WinClient.Application.ConfigUX
         /// </summary>
         private const String SET_IN_APP_CONFIG = "Use application settings";
         /// <summary>
-        /// Set true by the group address and time-to-live text handlers, and cleared whenever
-        /// RegisterValueModified(false) runs. It decides whether the service is restarted.
+        /// Set true by the server port, group address and time-to-live text handlers, and cleared
+        /// whenever RegisterValueModified(false) runs. It decides whether the service is restarted.
         /// </summary>
         private bool mSharedDownloadsSettingModified;
 
@@ -286,6 +285,7 @@ namespace Intuit.Spc.Esd.WinClient.Application.ConfigUX
         private void serverUdpPortMaskedTextBox_TextChanged(object sender, EventArgs e)
         {
             RegisterValueModified(true);
+            mSharedDownloadsSettingModified = true;
         }
 
         /// <summary>
