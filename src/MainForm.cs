@@ -213,26 +213,28 @@ namespace Intuit.Spc.Esd.WinClient.Application.ConfigUX
                     return;
                 }
 
-                ServiceController serviceController = new ServiceController("IntuitUpdateService");
-                // A stopped service is left stopped. Only a running one is restarted.
-                if (serviceController.Status == ServiceControllerStatus.Running)
+                using (ServiceController serviceController = new ServiceController("IntuitUpdateService"))
                 {
-                    // Restored in finally so a failed Stop or wait does not leave the wait cursor
-                    // showing.
-                    Cursor currentCursor = Cursor.Current;
-                    try
+                    // A stopped service is left stopped. Only a running one is restarted.
+                    if (serviceController.Status == ServiceControllerStatus.Running)
                     {
-                        Cursor.Current = Cursors.WaitCursor;
+                        // Restored in finally so a failed Stop or wait does not leave the wait cursor
+                        // showing.
+                        Cursor currentCursor = Cursor.Current;
+                        try
+                        {
+                            Cursor.Current = Cursors.WaitCursor;
 
-                        serviceController.Stop();
-                        // Throws if the service has not stopped within 30 seconds. That error is
-                        // caught below and Start is skipped.
-                        serviceController.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 30));
-                        serviceController.Start(); // do not wait for status - do not hold up the UX thread
-                    }
-                    finally
-                    {
-                        Cursor.Current = currentCursor;
+                            serviceController.Stop();
+                            // Throws if the service has not stopped within 30 seconds. That error is
+                            // caught below and Start is skipped.
+                            serviceController.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 30));
+                            serviceController.Start(); // do not wait for status - do not hold up the UX thread
+                        }
+                        finally
+                        {
+                            Cursor.Current = currentCursor;
+                        }
                     }
                 }
             }
@@ -340,8 +342,10 @@ namespace Intuit.Spc.Esd.WinClient.Application.ConfigUX
 
         private void mDiscoverPeersButton_Click(object sender, EventArgs e)
         {
-            DiscoverPeersForm discoverPeersForm = new DiscoverPeersForm();
-            discoverPeersForm.ShowDialog(this);
+            using (DiscoverPeersForm discoverPeersForm = new DiscoverPeersForm())
+            {
+                discoverPeersForm.ShowDialog(this);
+            }
         }
 
         private void installLoggingModeComboBox_SelectedIndexChanged(object sender, EventArgs e)

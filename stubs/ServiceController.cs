@@ -2,6 +2,7 @@
 // service that the stand-in data file describes: its Status element, and the StartTime element that
 // Start records.
 using System;
+using System.ComponentModel;
 using System.Threading;
 using UpdateServiceStubs;
 
@@ -13,7 +14,7 @@ namespace System.ServiceProcess
         Running
     }
 
-    public class ServiceController
+    public class ServiceController : Component
     {
         public ServiceController(String name)
         {
