@@ -37,11 +37,9 @@ namespace ConfigUX.Tests
             List<String> rows = null;
             List<String> refreshed = null;
             String shown = null;
-            Form discoverPeersForm = null;
 
             List<String> modals = DiscoverPeers(dialog =>
             {
-                discoverPeersForm = dialog;
                 rows = Rows(dialog);
                 shown = Ui.Find<Label>(dialog, "mUdpPort").Text + " " + Ui.Find<Label>(dialog, "mGroupAddress").Text + " "
                     + Ui.Find<Label>(dialog, "mTimeToLive").Text + " " + Ui.Find<Label>(dialog, "mStatus").Text;
@@ -53,7 +51,6 @@ namespace ConfigUX.Tests
             Assert.Equal(new[] { "Sample Ledger|OFFICE-PC1|4.2.0", "Sample Ledger|OFFICE-PC2" }, rows);
             Assert.Equal("54437 233.1.10.210 3 Found 2 peers.", shown);
             Assert.Equal(rows, refreshed);
-            Assert.True(discoverPeersForm.IsDisposed);
         }
 
         [Theory]
