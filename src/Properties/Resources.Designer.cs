@@ -23,7 +23,7 @@ namespace Intuit.Spc.Esd.WinClient.Application.ConfigUX.Properties
 			{
 				if (object.ReferenceEquals(resourceMan, null))
 				{
-					ResourceManager resourceManager = (resourceMan = new ResourceManager("Intuit.Spc.Esd.WinClient.Application.ConfigUX.Properties.Resources", typeof(Resources).Assembly));
+					resourceMan = new ResourceManager("Intuit.Spc.Esd.WinClient.Application.ConfigUX.Properties.Resources", typeof(Resources).Assembly);
 				}
 				return resourceMan;
 			}

@@ -8,7 +8,7 @@ namespace Intuit.Spc.Esd.WinClient.Application.ConfigUX.Properties
 	[GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "10.0.0.0")]
 	internal sealed class Settings : ApplicationSettingsBase
 	{
-		private static Settings defaultInstance = (Settings)(object)ApplicationSettingsBase.Synchronized((SettingsBase)new Settings());
+		private static Settings defaultInstance = (Settings)ApplicationSettingsBase.Synchronized(new Settings());
 
 		public static Settings Default
 		{
