@@ -313,15 +313,15 @@ namespace Intuit.Spc.Esd.WinClient.Application.ConfigUX
 		{
 			base.OnLoad(e);
 			// Discovery runs on every load, and Refresh runs it again.
-			DiscoveredPeers();
+			DiscoverPeers();
 		}
 
 		private void mRetryButton_Click(object sender, EventArgs e)
 		{
-			DiscoveredPeers();
+			DiscoverPeers();
 		}
 
-		private void DiscoveredPeers()
+		private void DiscoverPeers()
 		{
 			mStatus.Text = "";
 			// The cursor is saved so that the finally block restores it after an early return or
@@ -344,18 +344,18 @@ namespace Intuit.Spc.Esd.WinClient.Application.ConfigUX
 				}
 				foreach (ApplicationDescriptor application in sharedDownloadApplicationDescriptors)
 				{
-					List<string> list = cachedFileClientServiceProxy.DiscoverPeers(application.ApplicationId);
-					foreach (string peer in list)
+					List<string> peers = cachedFileClientServiceProxy.DiscoverPeers(application.ApplicationId);
+					foreach (string peer in peers)
 					{
 						ListViewItem listViewItem = new ListViewItem(application.DisplayName, 0);
 						// A peer string is split on ':' into machine name and version, e.g.
 						// "PC1:1.2" gives "PC1" and "1.2". Without a ':' the version column stays
 						// blank.
-						string[] array = peer.Split(':');
-						listViewItem.SubItems.Add(array[0]);
-						if (array.Length > 1)
+						string[] peerParts = peer.Split(':');
+						listViewItem.SubItems.Add(peerParts[0]);
+						if (peerParts.Length > 1)
 						{
-							listViewItem.SubItems.Add(array[1]);
+							listViewItem.SubItems.Add(peerParts[1]);
 						}
 						mDiscoveredPeersView.Items.Add(listViewItem);
 					}
@@ -388,27 +388,27 @@ namespace Intuit.Spc.Esd.WinClient.Application.ConfigUX
 
 		private List<ApplicationDescriptor> GetSharedDownloadApplicationDescriptors()
 		{
-			List<ApplicationDescriptor> list = new List<ApplicationDescriptor>();
+			List<ApplicationDescriptor> sharedDownloadApplicationDescriptors = new List<ApplicationDescriptor>();
 			List<ApplicationDescriptor> allRegisteredApplications = ApplicationDescriptor.GetAllRegisteredApplications();
 			// An empty list is returned after the message, so the caller reports no peers.
 			if (allRegisteredApplications.Count == 0)
 			{
 				MessageBox.Show("There are no applications registered on this machine.");
-				return list;
+				return sharedDownloadApplicationDescriptors;
 			}
 			foreach (ApplicationDescriptor application in allRegisteredApplications)
 			{
 				if (Utilities.IsClientLanCommunicationAllowed(application.ApplicationId))
 				{
-					list.Add(application);
+					sharedDownloadApplicationDescriptors.Add(application);
 				}
 			}
-			if (list.Count == 0)
+			if (sharedDownloadApplicationDescriptors.Count == 0)
 			{
 				MessageBox.Show("There are no Shared Downloads client applications registered on this machine.");
-				return list;
+				return sharedDownloadApplicationDescriptors;
 			}
-			return list;
+			return sharedDownloadApplicationDescriptors;
 		}
 
 		private void mOK_Click(object sender, EventArgs e)
