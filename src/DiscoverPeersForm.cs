@@ -255,7 +255,7 @@ namespace Intuit.Spc.Esd.WinClient.Application.ConfigUX
 			mStatus.TabIndex = 12;
 			mStatus.Text = "label6";
 			mDiscoveredPeersView.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-			mDiscoveredPeersView.Columns.AddRange(new ColumnHeader[3] { applicationColumn, machineColumn, versionColumn });
+			mDiscoveredPeersView.Columns.AddRange(new ColumnHeader[] { applicationColumn, machineColumn, versionColumn });
 			mDiscoveredPeersView.Location = new System.Drawing.Point(15, 98);
 			mDiscoveredPeersView.Name = "mDiscoveredPeersView";
 			mDiscoveredPeersView.Size = new System.Drawing.Size(438, 112);
